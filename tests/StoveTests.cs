@@ -123,6 +123,17 @@ public class StoveTests
     }
 
     [Fact]
+    public void ItemOnTopWarmsTowardTheStoveTemperature()
+    {
+        Hold("game:bread");
+        Click(1);
+        Light(1);
+        ((World)server.World).Advance(5);
+        ItemStack bread = stove.Inventory[0].Itemstack;
+        Assert.InRange(bread.Collectible.GetTemperature(server.World, bread), 21, Saved().GetFloat("stoveTemperature"));
+    }
+
+    [Fact]
     public void OnlyABurningStoveWarmsPlayers()
     {
         Assert.Equal(0, stove.GetHeatStrength(server.World, Pos, new BlockPos(1, 1, 0)));

@@ -143,6 +143,8 @@ namespace daldania
             {
                 stoveTemperature = changeTemperature(stoveTemperature, 20, dt);
             }
+
+            for (int slotIndex = 0; slotIndex < 4; slotIndex++) heatBurner(slotIndex, dt);
         }
 
         public float GetHeatStrength(IWorldAccessor world, BlockPos heatSourcePos, BlockPos heatReceiverPos)
