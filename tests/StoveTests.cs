@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using System.Text.Json;
 using daldania;
 using Vintagestory.API.Common;
@@ -159,6 +160,25 @@ public class StoveTests
         Assert.True(Click(3));
         Assert.True(stove.Inventory[2].Empty);
         Assert.Equal("bread", Hand.Collectible.Code.Path);
+    }
+
+    [Fact]
+    public void LookingAtASpotNamesItsOwnItem()
+    {
+        Hold("game:bread");
+        Click(1);
+        Hold("game:egg");
+        Click(2);
+        string Look(int box)
+        {
+            player.CurrentBlockSelection = new BlockSelection { Position = Pos, SelectionBoxIndex = box };
+            StringBuilder info = new StringBuilder();
+            stove.GetBlockInfo(player, info);
+            return info.ToString().Trim();
+        }
+        Assert.Equal("game:bread", Look(1));
+        Assert.Equal("game:egg", Look(2));
+        Assert.Equal("", Look(0));
     }
 
     [Fact]

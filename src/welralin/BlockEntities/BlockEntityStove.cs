@@ -372,9 +372,9 @@ namespace daldania
             if (forPlayer?.CurrentBlockSelection == null)
                 return;
 
-            int targetIndex = forPlayer.CurrentBlockSelection.SelectionBoxIndex + 1; // Offset +1
+            int targetIndex = forPlayer.CurrentBlockSelection.SelectionBoxIndex - 1; // Offset -1
 
-            if (targetIndex >= Inventory.Count)
+            if (targetIndex < 0 || targetIndex >= Inventory.Count)
                 return;
             if (!Inventory[targetIndex].Empty)
             {
