@@ -188,11 +188,14 @@ public class StoveTests
         Click(4);
         Light(2);
         ((World)server.World).Advance(5);
-        BlockEntityStove loaded = (BlockEntityStove)Started(new ServerApi()).PlaceBlock(StoveType, Pos, Saved());
+        ServerApi restarted = Started(new ServerApi());
+        BlockEntityStove loaded = (BlockEntityStove)restarted.PlaceBlock(StoveType, Pos, Saved());
         TreeAttribute before = Saved(), after = Saved(loaded);
         foreach (string key in new[] { "stoveTemperature", "fuelBurnTime", "maxFuelBurnTime" }) Assert.Equal(before.GetFloat(key), after.GetFloat(key));
         Assert.True(loaded.IsDoorOpen() && after.GetBool("isBurning") && after.GetInt("firewoodCount") == 2);
         Assert.Equal("bread", loaded.Inventory[3].Itemstack.Collectible.Code.Path);
+        ((World)restarted.World).Advance(5);
+        Assert.True(Saved(loaded).GetFloat("stoveTemperature") > before.GetFloat("stoveTemperature"));
     }
 
     [Fact]

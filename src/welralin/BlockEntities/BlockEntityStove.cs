@@ -194,6 +194,7 @@ namespace daldania
             }
 
             stoveTemperature = tree.GetFloat("stoveTemperature");
+            maxTemperature = tree.GetFloat("maxTemperature", 20);
             fuelBurnTime = tree.GetFloat("fuelBurnTime");
             maxFuelBurnTime = tree.GetFloat("maxFuelBurnTime");
             isDoorOpen = tree.GetBool("isDoorOpen", false);
@@ -212,6 +213,7 @@ namespace daldania
             tree["inventory"] = invTree;
 
             tree.SetFloat("stoveTemperature", stoveTemperature);
+            tree.SetFloat("maxTemperature", maxTemperature);
             tree.SetFloat("fuelBurnTime", fuelBurnTime);
             tree.SetFloat("maxFuelBurnTime", maxFuelBurnTime);
             tree.SetBool("isDoorOpen", isDoorOpen);
