@@ -33,7 +33,7 @@ namespace daldania
         private float fuelBurnTime = 0f;
         private float maxFuelBurnTime = 0f;
         private bool isBurning = false;
-        const float HAF = 28;
+        const float HeatChangeDivisor = 28;
         private int firewoodCount = 0;
         private const int maxFirewood = 10;
         public bool IsDoorOpen()
@@ -157,7 +157,7 @@ namespace daldania
         {
             float diff = Math.Abs(fromTemp - toTemp);
 
-            float speedMul = dt + dt * (diff / HAF);
+            float speedMul = dt + dt * (diff / HeatChangeDivisor);
 
 
             if (diff < speedMul)
@@ -237,13 +237,13 @@ namespace daldania
         public bool OnInteract(IPlayer byPlayer, BlockSelection blockSel)
         {
             // Check if player is holding Ctrl
-            bool toggleDoor = byPlayer.Entity.Controls.CtrlKey;
+            bool ctrlPressed = byPlayer.Entity.Controls.CtrlKey;
 
             // Get the target slot index
             int targetIndex = blockSel.SelectionBoxIndex ;
 
             // 🚪 TOGGLE DOOR if Ctrl is pressed AND targeting index 5
-            if (toggleDoor && targetIndex == 5)
+            if (ctrlPressed && targetIndex == 5)
             {
                 ToggleDoor(byPlayer, blockSel);
                 MarkDirty(true);
