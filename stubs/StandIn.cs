@@ -10,7 +10,6 @@ using Vintagestory.API.Common;
 using Vintagestory.API.Common.Entities;
 using Vintagestory.API.Datastructures;
 using Vintagestory.API.MathTools;
-using Vintagestory.API.Server;
 
 namespace Vintagestory.StandIn
 {
@@ -43,7 +42,7 @@ namespace Vintagestory.StandIn
         }
     }
 
-    public class ServerApi() : CoreApi(EnumAppSide.Server), ICoreServerAPI
+    public class ServerApi() : CoreApi(EnumAppSide.Server)
     {
     }
 

@@ -1,11 +1,9 @@
 using System;
 using System.Text;
-using System.Xml.Linq;
 using Vintagestory.API.Client;
 using Vintagestory.API.Common;
 using Vintagestory.API.Datastructures;
 using Vintagestory.API.MathTools;
-using Vintagestory.API.Server;
 using Vintagestory.GameContent;
 
 namespace daldania
@@ -287,7 +285,7 @@ namespace daldania
                 Api.World.Logger.Debug("[Stove] Player is trying to put an item.slot {slotIndex}");
                 if (TryPut(slot, blockSel, byPlayer))
                 {
-                    Api.World.PlaySoundAt(sound != null ? sound : new AssetLocation("sounds/player/build"), byPlayer.Entity, byPlayer);
+                    Api.World.PlaySoundAt(sound, byPlayer.Entity, byPlayer);
 
                     return true;
                 }
