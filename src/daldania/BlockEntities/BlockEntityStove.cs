@@ -240,7 +240,7 @@ namespace daldania
             // Get the target slot index
             int targetIndex = blockSel.SelectionBoxIndex ;
 
-            // 🚪 TOGGLE DOOR if Ctrl is pressed AND targeting index 5
+            // Toggle the door if Ctrl is pressed and the door (index 5) is targeted
             if (ctrlPressed && targetIndex == 5)
             {
                 ToggleDoor(byPlayer, blockSel);
@@ -248,7 +248,7 @@ namespace daldania
                 return true;
             }
 
-            // 🎮 FALLBACK: Handle normal interactions if Ctrl isn't pressed or not index 5
+            // Otherwise handle a normal interaction
             ItemSlot slot = byPlayer.InventoryManager.ActiveHotbarSlot;
 
             if (targetIndex == 0 && isDoorOpen)
@@ -256,14 +256,14 @@ namespace daldania
                 if (slot?.Itemstack == null) 
                     return false;
                 
-                // **Check if the player is holding a fire starter**
+                // Check if the player is holding a fire starter
                 if ((slot.Itemstack.Collectible.Code.Path == "torch-basic-lit-up" || slot.Itemstack.Collectible.Code.Path == "firestarter") && firewoodCount > 0 && !isBurning)
                 {
                     LightFire();
                     return true;
                 }
 
-                // 🔥 PLACE FIREWOOD if door is open
+                // Place firewood if the door is open
                 if (slot.Itemstack.Collectible.Code.Path == "firewood")
                 {
                     return TryPutFuel(slot);
@@ -320,7 +320,7 @@ namespace daldania
             if (targetIndex < 1 || targetIndex >= 5)
                 return false;
 
-            if (Inventory[targetIndex-1].Empty) // **Use targetIndex**
+            if (Inventory[targetIndex-1].Empty)
             {
                 int moved = slot.TryPutInto(Api.World, inventory[targetIndex-1], 1);
                 if (moved > 0)
@@ -338,7 +338,7 @@ namespace daldania
             if (targetIndex < 0 || targetIndex >= 5)
                 return false;
 
-            if (!Inventory[targetIndex-1].Empty) // Fix index checking
+            if (!Inventory[targetIndex-1].Empty)
             {
                 ItemStack stack = inventory[targetIndex-1].TakeOut(1);
                 if (byPlayer.InventoryManager.TryGiveItemstack(stack, false))
@@ -387,13 +387,13 @@ namespace daldania
             if (isBurning) return; // Don't restart if already burning
 
             isBurning = true;
-            fuelBurnTime = firewoodCount * 24; // ✅ Each log burns for 24 seconds
+            fuelBurnTime = firewoodCount * 24; // Each log burns for 24 seconds
             maxFuelBurnTime = fuelBurnTime; // Store max burn time
             maxTemperature = 700;
 
-            MarkDirty(true); // ✅ Ensures fire appears without clicking the stove
+            MarkDirty(true); // Ensures fire appears without clicking the stove
 
-            // ✅ Play fire lighting sound
+            // Play fire lighting sound
             Api.World.PlaySoundAt(new AssetLocation("sounds/torch-ignite"), Pos.X, Pos.Y, Pos.Z, null, true, 32);
 
             Api.World.Logger.Debug("[Stove] Fire has been lit! Burning for " + fuelBurnTime + " seconds.");
@@ -408,12 +408,12 @@ namespace daldania
             doorOpenMesh.Rotate(new Vec3f(0.5f, 0, 0.5f), 0, Block.Shape.rotateY * GameMath.DEG2RAD, 0);
             doorClosedMesh.Rotate(new Vec3f(0.5f, 0, 0.5f), 0, Block.Shape.rotateY * GameMath.DEG2RAD, 0);
 
-            // 🔥✅ **Fire meshes are now PERMANENTLY stored, not recreated every frame!**
+            // Fire meshes
             fireMeshEmpty = GenMesh(new AssetLocation("game:shapes/block/wood/firepit/extinct-normal.json"));
             fireMeshWithLogs = GenMesh(new AssetLocation("game:shapes/block/wood/firepit/construct5-normal.json"));
             fireMeshLit = GenMesh(new AssetLocation("game:shapes/block/wood/firepit/lit-normal.json"));
 
-            // ✅ **Fix Y-Position for Fire Meshes**
+            // Lift the fire meshes by one voxel
             fireMeshEmpty.Translate(0f, 0.0625f, 0f);
             fireMeshWithLogs.Translate(0f, 0.0625f, 0f);
             fireMeshLit.Translate(0f, 0.0625f, 0f);
@@ -541,7 +541,7 @@ namespace daldania
         public override bool OnTesselation(ITerrainMeshPool mesher, ITesselatorAPI tessThreadTesselator)
         {
             EnsureMeshesGenerated();
-            // ✅✅✅ SWITCH BETWEEN OPEN & CLOSED DOOR HERE!
+            // Open or closed door
             if (isDoorOpen)
             {
                 mesher.AddMeshData(doorOpenMesh, 1);
@@ -563,7 +563,7 @@ namespace daldania
                 mesher.AddMeshData(fireMeshEmpty, 1);
             }
 
-            // Add item meshes **only if they exist**
+            // Add item meshes only if they exist
             for (int slotIndex = 0; slotIndex < 4; slotIndex++)
             {
                 if (hasItemMesh[slotIndex] && itemMeshes[slotIndex] != null)
